@@ -1,0 +1,39 @@
+using Game;
+using Game.Abilities;
+using UnityEngine;
+
+public class ParryEffectInstatiator : MonoBehaviour
+{
+    public GameObject parryLightningHolder; 
+    private Transform _parentTransform; // Cached transform reference    
+
+    private void Awake()
+    {
+        // Use this object's FullShield if present, else the BasicShield above it; the lightning
+        // spawns at that transform's position and rotation.
+        _parentTransform = GetComponent<FullShield>()?.transform;
+        if (!_parentTransform)
+        {
+            _parentTransform = gameObject.GetComponentInParent<BasicShield>().gameObject.transform;
+        }
+    }
+
+    private void OnTriggerEnter(Collider other)
+    {
+        if (other.CompareTag("Parry"))
+        {
+            HealthSystem shooter = other.gameObject.GetComponent<BasicBullet>().Shooter;
+            // Lightning is only spawned for shots with a known shooter, which it is aimed at.
+            if (shooter != null)
+            {
+                Transform enemyTransform = shooter.gameObject.transform;
+                if (enemyTransform != null)
+                {
+
+                    GameObject parryLightningHolderInstance = Instantiate(parryLightningHolder, _parentTransform.position, _parentTransform.rotation);
+                    parryLightningHolderInstance.GetComponent<ParryLightning>().EnemyTransform = enemyTransform;
+                }
+            }
+        }
+    }
+}
