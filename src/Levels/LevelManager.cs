@@ -51,6 +51,13 @@ namespace Levels
             }
         }
 
+        private void Start()
+        {
+            levels = LevelInfoHolder.instance.levels;
+            GenerateFloor();
+            StartLevel(SettingsManager.instance.levelIndex);
+        }
+
         private void Update()
         {
 

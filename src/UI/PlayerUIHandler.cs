@@ -67,6 +67,7 @@ namespace UI
             var pt = ((PickUpEventArgs)args).PickUp;
             // The sprite array must follow the PickUp enum order.
             pickUpImage.sprite = pickUpSprites[(int)pt];
+            UpdatePickUpText(pt);
         }
 
         public void UpdatePickUpText(PickUp newPickUp)
