@@ -236,13 +236,14 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// Hands a message to every enabled script on the object, as SendMessage does.
+        /// Hands a message to the scripts on an active object, as SendMessage does; trigger messages
+        /// reach disabled scripts too.
         /// </summary>
-        public static void SendMessage(GameObject target, string name, params object[] args)
+        public static void SendMessage(GameObject target, string name, object arg, bool toDisabled = false)
         {
             foreach (MonoBehaviour mb in target.components.OfType<MonoBehaviour>().ToList())
             {
-                if (!mb.destroyed && mb.isActiveAndEnabled) Send(mb, name, args);
+                if (!mb.destroyed && target.activeInHierarchy && (toDisabled || mb.enabled)) Send(mb, name, arg);
             }
         }
 
@@ -300,7 +301,7 @@ namespace UnityEngine
 
         private static IEnumerable<Transform> Walk(Transform t) => new[] { t }.Concat(t.children.ToList().SelectMany(Walk));
 
-        internal static T Instantiate<T>(T original) where T : Object
+        internal static T Instantiate<T>(T original, Vector3? position = null, Quaternion? rotation = null) where T : Object
         {
             GameObject source = original is GameObject g ? g : (original as Component)?.gameObject;
             if (source is null) return (T)original.CloneAsset();
@@ -310,6 +311,8 @@ namespace UnityEngine
             GameObject root = CloneObject(source, null, map, pairs);
             root.name = source.name + "(Clone)";
             foreach ((Component from, Component to) in pairs) CopyFields(from, to, map);
+            root.transform.localPosition = position ?? root.transform.localPosition;
+            root.transform.localRotation = rotation ?? root.transform.localRotation;
             foreach (Transform t in Walk(root.transform)) objects.Add(t.gameObject);
             Refresh(root);
             return (T)map[original];

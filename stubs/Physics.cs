@@ -139,7 +139,8 @@ namespace UnityEngine
                 {
                     Collider a = colliders[i], b = colliders[j];
                     if (!(a.isTrigger || b.isTrigger) || ignored[a.gameObject.layer, b.gameObject.layer]) continue;
-                    if (a.attachedRigidbody == null && b.attachedRigidbody == null) continue;
+                    Rigidbody bodyA = a.attachedRigidbody, bodyB = b.attachedRigidbody;
+                    if (bodyA == null ? bodyB == null : bodyA == bodyB) continue;
                     if (bounds[a].Intersects(bounds[b])) now.Add((a, b));
                 }
             }
@@ -155,8 +156,8 @@ namespace UnityEngine
 
         private static void Send(string message, Collider a, Collider b)
         {
-            if (!a.destroyed && !b.destroyed) Engine.SendMessage(a.gameObject, message, b);
-            if (!a.destroyed && !b.destroyed) Engine.SendMessage(b.gameObject, message, a);
+            if (!a.destroyed && !b.destroyed) Engine.SendMessage(a.gameObject, message, b, true);
+            if (!a.destroyed && !b.destroyed) Engine.SendMessage(b.gameObject, message, a, true);
         }
 
         /// <summary>

@@ -62,6 +62,8 @@ namespace Game.Abilities.Lasers
         {
             StopAllCoroutines();
             CustomReset();
+            _marker.Deactivate();
+            _marker.gameObject.SetActive(false);
         }
     }
 }
