@@ -138,7 +138,7 @@ namespace UnityEngine
             foreach (GameObject root in objects.Where(g => g.transform.parent == null).ToList()) Refresh(root);
         }
 
-        public static void Frame()
+        private static void Frame()
         {
             frameCount++;
             float dt = FrameTime * Time.timeScale;
@@ -221,7 +221,7 @@ namespace UnityEngine
             return found;
         }
 
-        public static void Send(Component target, string name, params object[] args)
+        private static void Send(Component target, string name, params object[] args)
         {
             MethodInfo m = Message(target.GetType(), name);
             if (m == null) return;
@@ -239,7 +239,7 @@ namespace UnityEngine
         /// Hands a message to the scripts on an active object, as SendMessage does; trigger messages
         /// reach disabled scripts too.
         /// </summary>
-        public static void SendMessage(GameObject target, string name, object arg, bool toDisabled = false)
+        internal static void SendMessage(GameObject target, string name, object arg, bool toDisabled = false)
         {
             foreach (MonoBehaviour mb in target.components.OfType<MonoBehaviour>().ToList())
             {

@@ -10,7 +10,6 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public bool isKinematic;
 
         public Quaternion rotation
         {
@@ -127,7 +126,7 @@ namespace UnityEngine
         {
             foreach (Rigidbody rb in Engine.Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).OfType<Rigidbody>().ToList())
             {
-                if (!rb.isKinematic) rb.transform.position += rb.velocity * step;
+                rb.transform.position += rb.velocity * step;
             }
 
             List<Collider> colliders = Colliders();
