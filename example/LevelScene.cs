@@ -33,7 +33,6 @@ namespace Example
 
         public static void Build()
         {
-            MenuScene.Persistent();
             var camera = new GameObject("Main Camera") { tag = "MainCamera" };
             camera.AddComponent<Camera>();
             camera.transform.position = new Vector3(0, 30, 0);

@@ -63,7 +63,7 @@ namespace Example
         /// The managers that live on across loads; made once, as their duplicates would destroy
         /// themselves.
         /// </summary>
-        public static void Persistent()
+        private static void Persistent()
         {
             if (LevelInfoHolder.instance != null) return;
             new GameObject("SettingsManager").AddComponent<SettingsManager>();
