@@ -135,6 +135,9 @@ public class AbilityTests
         Use(PickUp.Laser);
         Play.Do("wait 0.5");
         DirectionalLaser laser = Play.One<DirectionalLaser>();
+        var beyond = new GameObject("Beyond") { layer = Host.EnemyLayer }.AddComponent<HealthSystem>();
+        beyond.gameObject.AddComponent<BoxCollider>().transform.position = laser.transform.position + laser.transform.forward * 21;
+        beyond.currentHealth = 100;
         Assert.Equal(LaserState.charging, laser.state);
         Assert.Equal(10, laser.laserLineEffect.EndPos.z, 0);
         Play.Do("wait 0.7");
@@ -149,7 +152,7 @@ public class AbilityTests
         Play.Do("wait 0.1");
         Assert.True(laser.laserLineEffect.StartPos.z > 1);
         Play.Do("wait 0.5");
-        Assert.False(laser);
+        Assert.True(!laser && beyond.currentHealth == 100);
     }
 
     [Fact]

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Game;
+using Game.Abilities;
 using Game.Enemies.Types;
 using Game.Player;
 using Levels;
@@ -152,6 +153,8 @@ public class LevelTests
         PickUpItem[] items = Play.All<PickUpItem>();
         Assert.NotEmpty(items);
         int wave = level.currentWave;
+        player.pickUpController.SetPickUp(PickUp.AttackUp);
+        Play.Do("input Action3");
         player.pickUpController.SetPickUp(PickUp.Laser);
         player.healthSystem.DealDamage(100);
 
@@ -171,6 +174,7 @@ public class LevelTests
         Assert.EndsWith("None", Play.One<TMPro.TextMeshProUGUI>().text);
         Assert.Equal(1, Time.timeScale);
         Assert.Equal(6, player.gameObject.layer);
+        Assert.Equal(10, Kit.Field<BasicBullet.BulletSettings>(player.playerController, "bulletSettings").damage);
 
         int shields = Kit.Named("PlayerShield(Clone)").Length;
         Play.Do("input Move 0 1", "input Action2", "wait 0.05");

@@ -33,11 +33,13 @@ namespace Game.Player
         private Rigidbody _rb;
         private float _action1Left;
         private float _action2Left;
+        private int _startDamage;
 
         private void Awake()
         {
             _playerInput = GetComponent<PlayerInput>();
             _rb = GetComponent<Rigidbody>();
+            _startDamage = bulletSettings.damage;
         }
 
         private void Start()
@@ -141,6 +143,11 @@ namespace Game.Player
         public void IncreaseDamage(int amount)
         {
             bulletSettings.damage += amount;
+        }
+
+        public void ResetDamage()
+        {
+            bulletSettings.damage = _startDamage;
         }
 
         public void DisableInput()

@@ -38,6 +38,7 @@ namespace Game.Player
             transform.rotation = _startRotation;
             pickUpController.SetPickUp(PickUp.None);
             playerController.ResetCooldowns();
+            playerController.ResetDamage();
             GetComponent<Rigidbody>().velocity = Vector3.zero;
         }
 

@@ -249,11 +249,12 @@ namespace Game.Abilities.Lasers
                 // shooter's end, clamped at the full length.
                 startDist = _settings.length * (_settings.decayDuration - timer) / _settings.decayDuration;
                 if (startDist > totalDist) startDist = totalDist;
-                HandleHits(totalDist, startDist);
+                // Casts only what is left of the beam, from the moved start to its end.
+                HandleHits(totalDist - startDist, startDist);
 
                 if (_settings.blockable && hits.Count > 0)
                 {
-                    UpdateLineEffect(hits[hits.Count - 1].hit.distance);
+                    UpdateLineEffect(startDist + hits[hits.Count - 1].hit.distance, startDist);
                 }
                 else
                 {
