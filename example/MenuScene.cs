@@ -60,12 +60,11 @@ namespace Example
         }
 
         /// <summary>
-        /// The managers that live on across loads; made once, as their duplicates would destroy
-        /// themselves.
+        /// The managers that live on across loads; on a return to the menu their duplicates
+        /// destroy themselves.
         /// </summary>
         private static void Persistent()
         {
-            if (LevelInfoHolder.instance != null) return;
             new GameObject("SettingsManager").AddComponent<SettingsManager>();
             var audio = new GameObject("AudioManager");
             audio.AddComponent<AudioSource>();
@@ -77,6 +76,10 @@ namespace Example
         {
             Transform noAttack = Prefabs.NoAttackEnemy();
             Transform shield = Prefabs.BulletShieldEnemy("BulletShieldEnemy", 30, 1);
+            // Held at y = 3.12 and turned 90 degrees on x: its box's z reaches the ground, and its
+            // shield turns around it outside the box.
+            Transform boss1 = Prefabs.BulletShieldEnemy("Boss1", 150, 1.5f);
+            boss1.GetComponent<BoxCollider>().size = new Vector3(1.5f, 1.5f, 7);
             Transform laser = Prefabs.LaserEnemy();
             Transform pillar = Prefabs.BossPillar();
 
@@ -89,7 +92,7 @@ namespace Example
             level1.waves.Add(WaveOf(true, PackOf(shield, 3, Pattern.cross, 2)));
             level1.waves.Add(WaveOf(true, PackOf(laser, 3, Pattern.sphere, 6), PackOf(noAttack, 3, Pattern.rectangle, 1)));
             level1.waves.Add(WaveOf(false, PackOf(noAttack, 3, Pattern.circle, 7),
-                PackOf(Prefabs.BulletShieldEnemy("Boss1", 150, 7), 1, Pattern.box, 0, MovementPattern.Boss_Shotgun)));
+                PackOf(boss1, 1, Pattern.box, 0, MovementPattern.Boss_Shotgun)));
 
             var level2 = new Level();
             level2.waves.Add(WaveOf(false, PackOf(Prefabs.Boss2(), 1, Pattern.box, 0, MovementPattern.Boss_Lasers)));

@@ -43,14 +43,15 @@ namespace Example
             return Engine.Prefab(go).transform;
         }
 
+        // Flies tilted 90 degrees on x: its box's z is its height, from the ground up to Boss 1.
         public static GameObject Bullet(string name, string tag, string clip)
         {
             var go = new GameObject(name) { tag = tag };
             Host.Set(go.AddComponent<BasicBullet>(), "clip", new AudioClip(clip));
             go.AddComponent<Rigidbody>();
-            var collider = go.AddComponent<SphereCollider>();
+            var collider = go.AddComponent<BoxCollider>();
             collider.isTrigger = true;
-            collider.radius = 0.2f;
+            collider.size = new Vector3(0.4f, 0.4f, 6);
             return Engine.Prefab(go);
         }
 

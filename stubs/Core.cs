@@ -10,7 +10,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
     }
 
@@ -56,9 +56,9 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public const int PixelsPerUnit = 36;
-        public const int Width = 1920;
-        public const int Height = 1080;
+        private const int PixelsPerUnit = 36;
+        private const int Width = 1920;
+        private const int Height = 1080;
 
         public static Camera main => Array.Find(FindObjectsOfType<Camera>(), c => c.enabled && c.CompareTag("MainCamera"));
 
@@ -100,40 +100,33 @@ namespace UnityEngine
 
     public class ComputeShader : Object
     {
-        public List<string> kernels = new List<string>();
-        public Dictionary<string, object> values = new Dictionary<string, object>();
-        public int dispatches;
+        private List<string> _kernels = new List<string>();
 
         public int FindKernel(string name)
         {
-            if (!kernels.Contains(name)) kernels.Add(name);
-            return kernels.IndexOf(name);
+            if (!_kernels.Contains(name)) _kernels.Add(name);
+            return _kernels.IndexOf(name);
         }
 
-        public void SetFloat(string name, float value) => values[name] = value;
-        public void SetVector(string name, Vector3 value) => values[name] = value;
-        public void SetBuffer(int kernel, string name, ComputeBuffer buffer) => values[name] = buffer;
-        public void Dispatch(int kernel, int x, int y, int z) => dispatches++;
+        public void SetFloat(string name, float value) { }
+        public void SetVector(string name, Vector3 value) { }
+        public void SetBuffer(int kernel, string name, ComputeBuffer buffer) { }
+        public void Dispatch(int kernel, int x, int y, int z) { }
 
         internal override Object CloneAsset()
         {
             var copy = (ComputeShader)base.CloneAsset();
-            copy.kernels = new List<string>(kernels);
-            copy.values = new Dictionary<string, object>(values);
+            copy._kernels = new List<string>(_kernels);
             return copy;
         }
     }
 
     public class ComputeBuffer
     {
-        public readonly int count;
-        public readonly int stride;
-        public Array data;
+        public ComputeBuffer(int count, int stride) { }
 
-        public ComputeBuffer(int count, int stride) { this.count = count; this.stride = stride; }
-
-        public void SetData(Array data) => this.data = data;
-        public void Release() => data = null;
+        public void SetData(Array data) { }
+        public void Release() { }
     }
 
     public enum MeshTopology
@@ -200,7 +193,6 @@ namespace UnityEngine
         public MainModule main => new MainModule(this);
 
         public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
 
         /// <summary>
         /// Writes through to its particle system, as Unity's module does.

@@ -12,7 +12,7 @@ namespace UnityEngine
 {
     public static class Engine
     {
-        public const float FrameTime = 1f / 60f;
+        private const float FrameTime = 1f / 60f;
 
         private static readonly List<GameObject> objects = new List<GameObject>();
         private static readonly Dictionary<int, Action> scenes = new Dictionary<int, Action>();

@@ -44,10 +44,10 @@ namespace UnityEngine.InputSystem
         private readonly Dictionary<(string, string), string> _bindings = new Dictionary<(string, string), string>();
         private readonly Dictionary<string, InputProcessor<Vector2>> _processors = new Dictionary<string, InputProcessor<Vector2>>();
 
-        public string currentControlScheme { get; private set; }
+        private string _controlScheme;
         public bool inputIsActive { get; private set; } = true;
 
-        public void SwitchCurrentControlScheme(string controlScheme) => currentControlScheme = controlScheme;
+        public void SwitchCurrentControlScheme(string controlScheme) => _controlScheme = controlScheme;
         public void ActivateInput() => inputIsActive = true;
         public void DeactivateInput() => inputIsActive = false;
 
@@ -64,7 +64,7 @@ namespace UnityEngine.InputSystem
         public void Send(string action, object value)
         {
             if (!inputIsActive || !isActiveAndEnabled) return;
-            if (value is Vector2 v && _bindings.TryGetValue((currentControlScheme, action), out string name))
+            if (value is Vector2 v && _bindings.TryGetValue((_controlScheme, action), out string name))
             {
                 if (!_processors.TryGetValue(name, out InputProcessor<Vector2> processor))
                 {

@@ -102,7 +102,6 @@ namespace UnityEngine
 
         internal void SetActiveRaw(bool value) { _active = value; }
 
-        public bool CompareTag(string t) => tag == t;
 
         public Component AddComponent(Type type)
         {
@@ -184,7 +183,7 @@ namespace UnityEngine
             set => SetParent(value);
         }
 
-        public Transform root => parent == null ? this : parent.root;
+        internal Transform root => parent == null ? this : parent.root;
         public Transform GetChild(int index) => children[index];
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
 
@@ -209,7 +208,7 @@ namespace UnityEngine
             value.children.Add(this);
         }
 
-        public Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
+        internal Vector3 lossyScale => parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale);
 
         public Quaternion rotation
         {
@@ -225,7 +224,7 @@ namespace UnityEngine
 
         public Vector3 TransformPoint(Vector3 p) => position + rotation * Vector3.Scale(lossyScale, p);
 
-        public Vector3 InverseTransformPoint(Vector3 p)
+        internal Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 s = lossyScale;
             Vector3 local = Quaternion.Inverse(rotation) * (p - position);
@@ -293,11 +292,7 @@ namespace UnityEngine
         internal int frame;
     }
 
-    public class YieldInstruction
-    {
-    }
-
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
 

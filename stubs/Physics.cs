@@ -22,7 +22,6 @@ namespace UnityEngine
     {
         [SerializeField] private bool _enabled = true;
         public bool isTrigger;
-        public Vector3 center;
 
         public bool enabled
         {
@@ -30,7 +29,7 @@ namespace UnityEngine
             set => _enabled = value;
         }
 
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+        internal Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
 
         /// <summary>
         /// The world-aligned box around the collider's local extents.
@@ -44,7 +43,7 @@ namespace UnityEngine
                 Vector3 max = -min;
                 for (int i = 0; i < 8; i++)
                 {
-                    Vector3 corner = center + new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
+                    Vector3 corner = new Vector3((i & 1) == 0 ? -e.x : e.x, (i & 2) == 0 ? -e.y : e.y, (i & 4) == 0 ? -e.z : e.z);
                     Vector3 p = transform.TransformPoint(corner);
                     min = new Vector3(Math.Min(min.x, p.x), Math.Min(min.y, p.y), Math.Min(min.z, p.z));
                     max = new Vector3(Math.Max(max.x, p.x), Math.Max(max.y, p.y), Math.Max(max.z, p.z));
@@ -73,9 +72,9 @@ namespace UnityEngine
     public class CapsuleCollider : Collider
     {
         public float radius = 0.5f;
-        public float height = 2f;
 
-        protected override Vector3 LocalExtents => new Vector3(radius, Math.Max(radius, height / 2f), radius);
+        // Unity's default height of 2.
+        protected override Vector3 LocalExtents => new Vector3(radius, Math.Max(radius, 1f), radius);
     }
 
     public struct RaycastHit
@@ -83,7 +82,7 @@ namespace UnityEngine
         public Vector3 point;
         public Vector3 normal;
         public float distance;
-        public Collider collider;
+        internal Collider collider;
 
         public Transform transform => collider == null ? null : collider.transform;
     }
@@ -102,10 +101,10 @@ namespace UnityEngine
         private static readonly bool[,] ignored = new bool[32, 32];
         private static HashSet<(Collider, Collider)> touching = new HashSet<(Collider, Collider)>();
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
+        public static void IgnoreLayerCollision(int layer1, int layer2)
         {
-            ignored[layer1, layer2] = ignore;
-            ignored[layer2, layer1] = ignore;
+            ignored[layer1, layer2] = true;
+            ignored[layer2, layer1] = true;
         }
 
         internal static void Reset()

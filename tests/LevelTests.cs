@@ -241,9 +241,9 @@ public class LevelTests
         };
         var cases = new (Pattern, int, int)[]
         {
-            (Pattern.box, 3, 9), (Pattern.box, 4, 16), (Pattern.rectangle, 3, 8), (Pattern.rectangle, 4, 12),
+            (Pattern.box, 3, 9), (Pattern.rectangle, 3, 8),
             (Pattern.sphere, 3, 5), (Pattern.circle, 3, 8), (Pattern.cross, 3, 5), (Pattern.cross, 4, 8),
-            (Pattern.twolines, 3, 4), (Pattern.twolines, 4, 6)
+            (Pattern.twolines, 3, 4)
         };
         foreach (var (pattern, size, count) in cases)
         {

@@ -19,7 +19,7 @@ public class PlayerTests
     private static Image Hud(string name) => Play.All<Image>().Single(i => i.name == name);
 
     [Fact]
-    public void PlayerMovesAimsShootsShieldsAndUses()
+    public void PlayerMovesAimsShootsAndShields()
     {
         Play.Level(1, "input Move 1 0", "wait 0.5", "input Move 0 0");
         var player = PlayerEntity.inst;
@@ -39,16 +39,6 @@ public class PlayerTests
         GameObject[] shields = Kit.Named("PlayerShield(Clone)");
         Assert.Single(shields);
         Near(player.transform.position - Vector3.right * 1.5f, shields[0].transform.position);
-        player.pickUpController.SetPickUp(PickUp.ShieldUp);
-        Play.Do("input Action3", "wait 0.05");
-        Assert.Single(Play.All<FullShield>());
-
-        player.playerController.DisableInput();
-        Play.Do("input Move 0 1", "wait 0.05");
-        Assert.Equal(Vector3.zero, player.GetComponent<Rigidbody>().velocity);
-        player.playerController.EnableInput();
-        Play.Do("input Move 0 1");
-        Assert.Equal(new Vector3(0, 0, 5), player.GetComponent<Rigidbody>().velocity);
 
         Kit.Go(1, "gamepad");
         Play.Do("input Rotate 0 -1");

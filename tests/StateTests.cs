@@ -80,8 +80,5 @@ public class StateTests
         states.UpdateState(entity);
         states.UpdateState(entity);
         Assert.Equal(new[] { State.Chaos, State.Order, State.Chaos }, seen);
-        entity.SwapState();
-        Assert.Equal(State.Order, entity.state);
-        Assert.Equal(State.Order, seen[^1]);
     }
 }

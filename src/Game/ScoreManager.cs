@@ -2,6 +2,9 @@ using UnityEngine;
 
 namespace Game
 {
+    /// <summary>
+    /// The player's score, raised when a level is won.
+    /// </summary>
     public class ScoreManager : MonoBehaviour
     {
         public static ScoreManager inst;
