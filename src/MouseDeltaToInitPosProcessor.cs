@@ -20,9 +20,9 @@ public class MouseDeltaToInitPosProcessor : InputProcessor<Vector2>
     #region Private Fields
 
     // The owner camera.
-    private Camera _camera = Camera.main;
+    private Camera _camera => Camera.main;
     // The owner transform.
-    private Transform _transform = Game.Player.PlayerEntity.inst.transform;
+    private Transform _transform => Game.Player.PlayerEntity.inst.transform;
 
     #endregion
 

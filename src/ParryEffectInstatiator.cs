@@ -11,7 +11,8 @@ public class ParryEffectInstatiator : MonoBehaviour
     {
         // Use this object's FullShield if present, else the BasicShield above it; the lightning
         // spawns at that transform's position and rotation.
-        _parentTransform = GetComponent<FullShield>()?.transform;
+        FullShield fullShield = GetComponent<FullShield>();
+        _parentTransform = fullShield ? fullShield.transform : null;
         if (!_parentTransform)
         {
             _parentTransform = gameObject.GetComponentInParent<BasicShield>().gameObject.transform;

@@ -53,6 +53,9 @@ public class ParryLightning : MonoBehaviour
     private void OnDestroy()
     {
         _buffer.Release();
+        // The copies made in Awake belong to this spark alone.
+        Destroy(computeShader);
+        Destroy(particleMaterial);
     }
 
     private void OnRenderObject()

@@ -433,11 +433,13 @@ namespace UnityEngine
 
         internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner).ToList())
-            {
-                co.routine = null;
-                coroutines.Remove(co);
-            }
+            foreach (Coroutine co in coroutines.Where(c => c.owner == (object)owner).ToList()) StopCoroutine(co);
+        }
+
+        internal static void StopCoroutine(Coroutine co)
+        {
+            co.routine = null;
+            coroutines.Remove(co);
         }
 
         private static void Step(Coroutine co)

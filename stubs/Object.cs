@@ -281,6 +281,7 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(IEnumerator routine) => Engine.StartCoroutine(this, routine);
         public void StopAllCoroutines() => Engine.StopCoroutines(this);
+        public void StopCoroutine(Coroutine routine) => Engine.StopCoroutine(routine);
     }
 
     public sealed class Coroutine

@@ -180,21 +180,54 @@ public class AbilityTests
     }
 
     [Fact]
+    public void DeactivatedLaserStillRemovesItsHitEffects()
+    {
+        Play.Menu();
+        DirectionalLaser laser = Prefabs.Laser(null, "Laser");
+        HealthSystem[] targets = new[] { 3, 5 }.Select(z =>
+        {
+            var go = new GameObject("Target") { layer = Host.EnemyLayer };
+            go.AddComponent<BoxCollider>().transform.position = new Vector3(0, 0.5f, z);
+            var health = go.AddComponent<HealthSystem>();
+            health.currentHealth = 100;
+            return health;
+        }).ToArray();
+        laser.Initialize(Prefabs.Settings(Host.EnemyLayer, 1, 1, 10, 5, 1) with { staticPosition = true, useCustomDirection = true }, null);
+        laser.Activate();
+        Play.Do("wait 1.2");
+        UnityEngine.VFX.VisualEffect[] effects = laser.hits.Select(h => h.effect).ToArray();
+        Assert.Equal(2, effects.Length);
+        targets[0].transform.position = new Vector3(5, 0.5f, 3);
+        Play.Do("wait 0.1");
+        laser.Deactivate();
+        Play.Do("wait 1.1");
+        Assert.All(effects, e => Assert.True(e == null));
+    }
+
+    [Fact]
     public void GroundMarkerGrowsByItsScaleMode()
     {
         Play.Menu();
-        string Grow(GroundMarker.ScaleMode mode)
+        GroundMarker New()
         {
             var marker = new GameObject("Marker").AddComponent<GroundMarker>();
             marker.markerX = Host.Child(marker.transform, "X").transform;
             marker.markerZHolder = marker.markerZ1 = marker.markerZ2 = Host.Child(marker.transform, "Z").transform;
+            return marker;
+        }
+        string Grow(GroundMarker.ScaleMode mode, GroundMarker marker)
+        {
             bool done = false;
             marker.Initialize(_ => done = true, new GroundMarker.GroundMarkerSettings { scaleMode = mode, targetScale = new Vector3(3, 1, 3), scaleSpeed = new Vector3(2, 0, 2) });
             marker.Activate();
             Play.Do("wait 1.5");
             return FormattableString.Invariant($"{done} {marker.markerX.localScale.x:0} {marker.markerZHolder.localScale.z:0}");
         }
-        Assert.Equal(new[] { "True 3 3", "True 3 1", "True 1 3", "False 3 2", "False 2 3" }, Enum.GetValues<GroundMarker.ScaleMode>().Select(Grow));
+        Assert.Equal(new[] { "True 3 3", "True 3 1", "True 1 3", "False 3 2", "False 2 3" }, Enum.GetValues<GroundMarker.ScaleMode>().Select(m => Grow(m, New())));
+        GroundMarker reused = New();
+        Grow(GroundMarker.ScaleMode.x, reused);
+        reused.Deactivate();
+        Assert.Equal("True 1 3", Grow(GroundMarker.ScaleMode.z, reused));
     }
 
     [Fact]

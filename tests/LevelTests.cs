@@ -74,6 +74,12 @@ public class LevelTests
         Play.Level(2);
         Assert.Equal(100, LevelManager.inst.floorTiles.Count);
         Assert.Contains(LevelManager.inst.levelObjectInstances, t => t.position == new Vector3(5, 0.5f, -5));
+        LevelManager.inst.ResetLevel();
+        LevelManager.inst.levelHolder = null;
+        LevelManager.inst.StartLevel(2, true);
+        Play.Do("wait 0.1");
+        Assert.Equal(4, Play.All<Game.Enemies.Types.Bosses.Boss2.BossPillar>().Length);
+        Assert.True(LevelManager.inst.enemyInstances.Single());
 
         Play.Level(1);
         var level = LevelManager.inst;
@@ -218,7 +224,12 @@ public class LevelTests
             Assert.Contains(dialogue, shown);
             Assert.Single(shown.Split('\n'), l => l.StartsWith("Dialogue"));
             Assert.Equal(0, Time.timeScale);
-            Play.Do("click IngameUIHandler.CloseTutorialDialogue");
+            shown = Play.Do("click IngameUIHandler.CloseTutorialDialogue", "show");
+            if (dialogue.EndsWith("Ctrl.\""))
+            {
+                Assert.Contains("Dialogue3: \"A bullet that meets your shield (Left Shift) is parried.\"", shown);
+                Play.Do("click IngameUIHandler.CloseTutorialDialogue");
+            }
             Assert.False(Kit.Shown("TutorialDialogue"));
         }
         Kit.KillAll();
@@ -253,6 +264,10 @@ public class LevelTests
             Assert.Equal(before + count, level.enemyInstances.Count);
             Assert.Equal(size, pack.packSize);
         }
+        Pack lines = Of(Pattern.twolines, 2);
+        lines.packOffset = new Vector3(2, 0, 0);
+        level.SpawnPack(lines);
+        Assert.Equal(new[] { 1.75f, 2.25f }, level.enemyInstances.TakeLast(2).Select(e => e.transform.position.x));
         level.SpawnPack(Of(Pattern.box, 1, 2));
         Transform side = level.enemyInstances.Last().transform;
         Assert.Equal(new Vector3(15, 0.5f, 0), side.position);

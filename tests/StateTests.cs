@@ -57,6 +57,11 @@ public class StateTests
         events = progress.Count;
         Play.Do("wait 0.5");
         Assert.Equal(events, progress.Count);
+
+        Example.Host.Set(states, "transitionThreshold", 10f);
+        states.Reset(State.Order);
+        Play.Do("wait 0.1");
+        Assert.Equal(State.Order, left.state);
     }
 
     [Fact]

@@ -80,9 +80,12 @@ namespace Levels
                     levelHolder = new GameObject("LevelHolder").transform;
                     levelHolder.position = Vector3.zero;
 
-                    // A new LevelHolder means any old holders are dropped along with it.
+                    // A new LevelHolder means any old holders are dropped along with it; Destroy
+                    // takes effect at frame end, so the fields are cleared for new holders now.
                     if (enemyHolder != null) Destroy(enemyHolder.gameObject);
                     if (projectileHolder != null) Destroy(projectileHolder.gameObject);
+                    enemyHolder = null;
+                    projectileHolder = null;
                 }
 
                 // Get the holder
@@ -150,6 +153,8 @@ namespace Levels
 
                     if (enemyHolder != null) Destroy(enemyHolder.gameObject);
                     if (projectileHolder != null) Destroy(projectileHolder.gameObject);
+                    enemyHolder = null;
+                    projectileHolder = null;
                 }
 
                 if (enemyHolder == null)
@@ -165,6 +170,13 @@ namespace Levels
                     projectileHolder.position = Vector3.zero;
                     projectileHolder.parent = levelHolder;
                 }
+
+                // Drop the level objects of an earlier start
+                foreach (var levelObjectInstance in levelObjectInstances)
+                {
+                    if (levelObjectInstance != null) Destroy(levelObjectInstance.gameObject);
+                }
+                levelObjectInstances.Clear();
 
                 // Load In Level Objects
                 foreach (var levelObject in levels[currentLevel].levelObjects)
@@ -401,12 +413,12 @@ namespace Levels
                     break;
                 case Pack.SpawningPattern.twolines:
                     var amount = 2;
-                    // Integer division happens before the multiply, so packSize 3 gives a spacing
-                    // of one enemy width. This pattern spawns packSize rows of two, not packSize +
-                    // 1.
-                    var lineDist = pack.packSize / amount * pack.enemySize.x;
-                    // xPos
-                    var x = pack.packOffset.x;
+                    // The two lines split the pack's width, so packSize 3 gives a spacing of one
+                    // enemy width and packSize 2 half of one. This pattern spawns packSize rows of
+                    // two, not packSize + 1.
+                    var lineDist = pack.packSize / (float)amount * pack.enemySize.x;
+                    // xPos; offset already holds the pack's horizontal offset
+                    var x = 0f;
                     for (int i = 0; i < pack.packSize; i++)
                     {
                         var position = new Vector3(x, 0, i * pack.enemySize.z);

@@ -176,7 +176,7 @@ namespace Levels
 				
 				// With no texture every entity reads the same value, so the whole level swaps at
 				// once as TransitionProgress crosses the threshold.
-				v = col.r * transitionThreshold + Mathf.Min(TransitionProgress, 5f) - 0.0001f;
+				v = col.r * transitionThreshold + Mathf.Min(TransitionProgress, transitionThreshold) - 0.0001f;
 			}
 			
 			var entityState = GameEntity.State.Chaos;
@@ -243,7 +243,7 @@ namespace Levels
 						// popup 1 exactly once.
 						if (!_firstTransitionBegun)
 						{
-							if (UI.IngameUIHandler.inst.tutorialLevelIndex == SettingsManager.instance.levelIndex)
+							if (UI.IngameUIHandler.inst.tutorialLevelIndex == (SettingsManager.instance ? SettingsManager.instance.levelIndex : LevelManager.inst.currentLevel))
 							{
 								GamePause.instance.PauseGame();
 								UI.IngameUIHandler.inst.OpenTutorialPopup(1);
@@ -284,7 +284,7 @@ namespace Levels
 						
 						if (!_firstTransitionBegun)
 						{
-							if (UI.IngameUIHandler.inst.tutorialLevelIndex == SettingsManager.instance.levelIndex)
+							if (UI.IngameUIHandler.inst.tutorialLevelIndex == (SettingsManager.instance ? SettingsManager.instance.levelIndex : LevelManager.inst.currentLevel))
 							{
 								GamePause.instance.PauseGame();
 								UI.IngameUIHandler.inst.OpenTutorialPopup(1);
@@ -315,7 +315,7 @@ namespace Levels
 
 							if (!_firstTransitionBegun)
 							{
-								if (UI.IngameUIHandler.inst.tutorialLevelIndex == SettingsManager.instance.levelIndex)
+								if (UI.IngameUIHandler.inst.tutorialLevelIndex == (SettingsManager.instance ? SettingsManager.instance.levelIndex : LevelManager.inst.currentLevel))
 								{
 
 									GamePause.instance.PauseGame();

@@ -102,7 +102,7 @@ namespace UI
                 return;
             }
 
-            // The first wave 3 request shows text 2, and closing it then chains to text 4.
+            // The first wave 3 request shows text 2, and closing it then chains to text 3.
             if (currentWave == 3 && !hasShownFirstWave3Panel)
             {
                 activeTutorialText -= 1;
@@ -150,10 +150,10 @@ namespace UI
             tutorialDialogueHolder.gameObject.SetActive(false);
             dialogueHolder.gameObject.SetActive(false);
 
-            // Holds the wave 3 to 4 chain; closing text 5 ends the tutorial with a win.
-            if(activeTutorialText == 3 && hasShownFirstWave3Panel)
+            // Holds the text 2 to 3 chain of wave 3; closing text 5 ends the tutorial with a win.
+            if(activeTutorialText == 2 && hasShownFirstWave3Panel)
             {
-                OpenTutorialDialogue(4);
+                OpenTutorialDialogue(3);
                 return;
             }
 
@@ -168,9 +168,8 @@ namespace UI
 
         public void OpenTutorialPopup(int eventID)
         {
-            // Popups are shown only on the tutorial level; this reads SettingsManager without a
-            // null check.
-            if (tutorialLevelIndex != SettingsManager.instance.levelIndex) return;
+            // Popups are shown only on the tutorial level.
+            if (tutorialLevelIndex != (SettingsManager.instance ? SettingsManager.instance.levelIndex : LevelManager.inst.currentLevel)) return;
 
             activeEventPanel = eventID;
 
@@ -212,8 +211,7 @@ namespace UI
 
             tutorialPopUpTexts[activeEventPanel].gameObject.SetActive(false);
             tutorialPopUpHolder.gameObject.SetActive(false);
-            // Leaves dialogueHolder active, unlike CloseTutorialDialogue.
-            dialogueHolder.gameObject.SetActive(true);
+            dialogueHolder.gameObject.SetActive(false);
             activeEventPanel = -1;
         }
     }

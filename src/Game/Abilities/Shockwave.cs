@@ -22,6 +22,8 @@ namespace Game.Abilities
 
         public void Trigger(float scale, float duration, int damage)
         {
+            // A running wave keeps its settings, as Trigger ignores the call.
+            if (triggered) return;
             this.scale = scale;
             this.duration = duration;
             this.damage = damage;

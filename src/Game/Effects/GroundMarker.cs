@@ -65,6 +65,7 @@ namespace Game.Effects
         {
             currentScale = Vector3.one;
             markerZHolder.localScale = Vector3.one;
+            markerX.localScale = new Vector3(currentScale.x, markerX.localScale.y, markerX.localScale.z);
 
             // Z1 mirrors Z2 across the local x axis, so both side pieces start at plus and minus
             // markerZbase.x.

@@ -11,13 +11,13 @@ namespace Game.Abilities.Lasers
     {
         protected override void _CustomActivate()
         {
-            StartCoroutine(_LaserLoop());
+            _loop = StartCoroutine(_LaserLoop());
         }
 
         protected override void _CustomDeactivate()
         {
             Debug.Log("[Directional laser " + Time.time + "]: Deactivating");
-            StopAllCoroutines();
+            StopCoroutine(_loop);
             CustomReset();
         }
 

@@ -55,6 +55,8 @@ namespace Game.Abilities.Lasers
         [SerializeField] protected bool initialized = false;
         protected LaserSettings _settings;
         protected HealthSystem _shooter;
+        // The running phase loop, stopped alone on deactivation so pending hit effect removals go on.
+        protected Coroutine _loop;
 
         public LaserState state = LaserState.inactive;
         public VolumetricLineBehavior laserLineEffect;
@@ -184,6 +186,7 @@ namespace Game.Abilities.Lasers
         public virtual void CustomReset()
         {
             state = LaserState.inactive;
+            RemoveOldHitEffects(new List<HitPair>(hits));
             hits.Clear();
             UpdateHitEffects();
             UpdateLineEffect(0, 0);

@@ -55,12 +55,13 @@ namespace Game.Abilities.Lasers
             // full loop including buildup.
             state = LaserState.active;
             transform.forward = groundMarker.transform.forward;
-            StartCoroutine(_LaserLoop());
+            _loop = StartCoroutine(_LaserLoop());
         }
 
         protected override void _CustomDeactivate()
         {
-            StopAllCoroutines();
+            // The loop has not started while the marker still grows.
+            if (_loop != null) StopCoroutine(_loop);
             CustomReset();
             _marker.Deactivate();
             _marker.gameObject.SetActive(false);

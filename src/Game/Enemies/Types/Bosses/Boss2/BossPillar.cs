@@ -77,6 +77,8 @@ namespace Game.Enemies.Types.Bosses.Boss2
         private IEnumerator _Fracturing()
         {
             yield return new WaitForSeconds(1.15f);
+            // A pillar killed during the delay keeps its shattered look.
+            if (shattered) yield break;
 
             // Deals the smaller of half the max health and four fifths of current health, e.g. max
             // 100, current 60 gives min(50, 48) = 48, so this hit alone cannot kill a damaged
