@@ -1,4 +1,4 @@
-// Projectiles, shields, explosions, shockwaves, lasers, ground markers and the parry (jobs 12 to 14).
+// Projectiles, shields, explosions, shockwaves, lasers, ground markers and the parry.
 using System;
 using System.Linq;
 using Example;

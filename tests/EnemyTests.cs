@@ -1,4 +1,4 @@
-// Enemy behaviour by state, enemy movement and Boss 2 (jobs 9 to 11), in the running levels.
+// Enemy behaviour by state, enemy movement and Boss 2, in the running levels.
 using System;
 using System.Linq;
 using Game;

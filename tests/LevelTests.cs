@@ -1,4 +1,4 @@
-// Jobs 4-7 and 18: playing, losing, the end screen, resetting and the tutorial; wave and pack rules.
+// Playing, losing, the end screen, resetting and the tutorial; wave and pack rules.
 using System;
 using System.IO;
 using System.Collections.Generic;

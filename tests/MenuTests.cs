@@ -1,4 +1,4 @@
-// Jobs 1-3: the menu scene as the player clicks through it.
+// The menu scene as the player clicks through it.
 using System.Linq;
 using Game;
 using Levels;

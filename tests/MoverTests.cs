@@ -1,4 +1,4 @@
-// The movers and the shader tester (job 19).
+// The movers and the shader tester.
 using UnityEngine;
 using Xunit;
 

@@ -1,4 +1,4 @@
-// Jobs 15-17: the player's controls, the HUD and pick-ups; pick-up kinds and cooldown events.
+// The player's controls, the HUD and pick-ups; pick-up kinds and cooldown events.
 using System.Collections.Generic;
 using System.Linq;
 using Game;

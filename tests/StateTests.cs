@@ -1,4 +1,4 @@
-// Job 8: Order and Chaos sweeping over the level; the swap rule.
+// Order and Chaos sweeping over the level; the swap rule.
 using System.Collections.Generic;
 using System.Linq;
 using Game;
