@@ -92,14 +92,14 @@ namespace Game.Enemies.Types.Bosses.Boss2
             // pillar fires twice per pattern.
             if (LevelManager.inst != null && LevelManager.inst.levels.Count > 0 && LevelManager.inst.currentLevel >= 0)
             {
-                Transform[] metals = LevelManager.inst.levelObjectInstances.FindAll(
+                Transform[] pillarTransforms = LevelManager.inst.levelObjectInstances.FindAll(
                     x => x.GetComponent<BossPillar>() != null).ToArray();
 
-                if (metals != null && metals.Length > 0)
+                if (pillarTransforms != null && pillarTransforms.Length > 0)
                 {
-                    foreach (Transform metal in metals)
+                    foreach (Transform pillarTransform in pillarTransforms)
                     {
-                        BossPillar _bp = metal.GetComponent<BossPillar>();
+                        BossPillar _bp = pillarTransform.GetComponent<BossPillar>();
                         if (!pillars.Contains(_bp)) pillars.Add(_bp);
                     }
                 }
@@ -163,16 +163,16 @@ namespace Game.Enemies.Types.Bosses.Boss2
         }
         private IEnumerator DebugAttackPattern()
         {
-            int _state = 0;
+            int patternIndex = 0;
             int[] patterns = new int[]{0, 1, 5, 6};
 
             while (true)
             {
                 yield return new WaitForSeconds(1f);
                 
-                _state = Random.Range(0, 4);
-                Debug.Log("[Boss 2 Debug]: Debug Attacking in Pattern " + patterns[_state]);
-                AttackPillarLasers(patterns[_state]);
+                patternIndex = Random.Range(0, 4);
+                Debug.Log("[Boss 2 Debug]: Debug Attacking in Pattern " + patterns[patternIndex]);
+                AttackPillarLasers(patterns[patternIndex]);
 
                 // Random.value is never below 0, so this loop always fires the side lasers.
                 if (Random.value < 0)
@@ -217,14 +217,14 @@ namespace Game.Enemies.Types.Bosses.Boss2
         {
             // A 10x10 right-angle offset has a diagonal of about 14.14, the length used for
             // diagonal shots.
-            const float diagonal = 10f;
-            const float radius = 14.14f;
+            const float straightLength = 10f;
+            const float diagonalLength = 14.14f;
             switch (pattern)
             {
                 case 0: // all pillars shoot the same, single direction random
                     // Even indices give the four straight directions: 0, 90, 180 or 270 degrees.
                     int _dir = Random.Range(0, 4) * 2;
-                    foreach (BossPillar bp in pillars) bp.Fire(_dir, diagonal);
+                    foreach (BossPillar bp in pillars) bp.Fire(_dir, straightLength);
                     break;
                 case 1: // pillars shoot in 2 different directions, chosen randomly
                     int _dir1 = Random.Range(0, 4) * 2;
@@ -235,31 +235,31 @@ namespace Game.Enemies.Types.Bosses.Boss2
                     // need at least four pillars.
                     if (Random.value <= 0.5f)
                     {
-                        pillars[0].Fire(_dir1, diagonal);
-                        pillars[1].Fire(_dir1, diagonal);
-                        pillars[2].Fire(_dir2, diagonal);
-                        pillars[3].Fire(_dir2, diagonal);
+                        pillars[0].Fire(_dir1, straightLength);
+                        pillars[1].Fire(_dir1, straightLength);
+                        pillars[2].Fire(_dir2, straightLength);
+                        pillars[3].Fire(_dir2, straightLength);
                     }
                     else
                     {
-                        pillars[0].Fire(_dir1, diagonal);
-                        pillars[3].Fire(_dir1, diagonal);
-                        pillars[1].Fire(_dir2, diagonal);
-                        pillars[2].Fire(_dir2, diagonal);
+                        pillars[0].Fire(_dir1, straightLength);
+                        pillars[3].Fire(_dir1, straightLength);
+                        pillars[1].Fire(_dir2, straightLength);
+                        pillars[2].Fire(_dir2, straightLength);
                     }
                     break;
                 case 5:
-                    // Odd indices are diagonals and use the longer radius length.
-                    pillars[0].Fire(1, radius);
-                    pillars[1].Fire(4, diagonal);
-                    pillars[2].Fire(6, diagonal);
-                    pillars[3].Fire(0, diagonal);
+                    // Odd indices are diagonals and use the longer diagonal length.
+                    pillars[0].Fire(1, diagonalLength);
+                    pillars[1].Fire(4, straightLength);
+                    pillars[2].Fire(6, straightLength);
+                    pillars[3].Fire(0, straightLength);
                     break;
                 case 6:
-                    pillars[0].Fire(1, radius);
-                    pillars[1].Fire(7, radius);
-                    pillars[2].Fire(5, radius);
-                    pillars[3].Fire(3, radius);
+                    pillars[0].Fire(1, diagonalLength);
+                    pillars[1].Fire(7, diagonalLength);
+                    pillars[2].Fire(5, diagonalLength);
+                    pillars[3].Fire(3, diagonalLength);
                     break;
                 default:
                     Debug.LogError("Pillar laser pattern not implemented!");
