@@ -15,7 +15,7 @@ public class ParryEffectInstatiator : MonoBehaviour
         _parentTransform = fullShield ? fullShield.transform : null;
         if (!_parentTransform)
         {
-            _parentTransform = gameObject.GetComponentInParent<BasicShield>().gameObject.transform;
+            _parentTransform = gameObject.GetComponentInParent<BasicShield>().transform;
         }
     }
 
@@ -27,7 +27,7 @@ public class ParryEffectInstatiator : MonoBehaviour
             // Lightning is only spawned for shots with a known shooter, which it is aimed at.
             if (shooter != null)
             {
-                Transform enemyTransform = shooter.gameObject.transform;
+                Transform enemyTransform = shooter.transform;
                 if (enemyTransform != null)
                 {
 

@@ -203,7 +203,7 @@ namespace Levels
 			
 			// The level size has to be known before NormalizeLevelPosition and the shader globals
 			// rely on it.
-			_levelSize = (Vector2)levelManager.floorSize * levelManager.floorTileSize;
+			_levelSize = levelManager.floorSize * levelManager.floorTileSize;
 			Shader.SetGlobalFloat("TransitionThreshold", transitionThreshold);
 			Shader.SetGlobalVector("LevelSize", _levelSize);
 			Shader.SetGlobalInteger("TransitionOrder", 1);
@@ -335,7 +335,7 @@ namespace Levels
 
 		private Vector2 NormalizeLevelPosition(GameEntity entity)
 		{
-			Vector2 size = (Vector2)LevelManager.inst.floorSize * LevelManager.inst.floorTileSize;
+			Vector2 size = LevelManager.inst.floorSize * LevelManager.inst.floorTileSize;
 			var position = entity.transform.position;
 			// Maps world x/z, centred on the origin, into 0..1 texture UVs, e.g. x = 0 in a 20
 			// wide level gives 0.5.

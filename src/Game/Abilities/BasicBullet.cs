@@ -90,7 +90,7 @@ namespace Game.Abilities
         {
             // Maps a ground-plane direction to a rotation tilted 90 degrees on x; the sign of the
             // z angle follows direction.x because Vector3.Angle is unsigned.
-            return new Vector3(90f, 0f, Vector3.Angle(new Vector3(0f, 0f, 1f), direction) * (direction.x > 0 ? -1 : +1));
+            return new Vector3(90f, 0f, Vector3.Angle(Vector3.forward, direction) * (direction.x > 0 ? -1 : +1));
         }
     }
 }

@@ -92,7 +92,7 @@ namespace Game.Abilities
         {
             // Yaw angle for a direction, signed by direction.x because Vector3.Angle returns 0 to
             // 180.
-            return new Vector3(0f, Vector3.Angle(new Vector3(0f, 0f, 1f), direction) * (direction.x > 0 ? 1 : -1), 0f);
+            return new Vector3(0f, Vector3.Angle(Vector3.forward, direction) * (direction.x > 0 ? 1 : -1), 0f);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace Game.Effects
 
             // Z1 mirrors Z2 across the local x axis, so both side pieces start at plus and minus
             // markerZbase.x.
-            markerZ1.localPosition = new Vector3(-1f * markerZbase.x, markerZbase.y, markerZbase.z);
+            markerZ1.localPosition = new Vector3(-markerZbase.x, markerZbase.y, markerZbase.z);
             markerZ2.localPosition = markerZbase;
             markerX.localPosition = markerXbase;
         }

@@ -292,12 +292,11 @@ namespace Game.Abilities.Lasers
             List<HitPair> oldHits = new List<HitPair>();
 
             // Loop through existing hits
-            int i = 0;
-            for (; i < hits.Count; i++)
+            for (int i = 0; i < hits.Count; i++)
             {
                 // Hits are matched by transform so each target keeps its effect instance across
                 // frames.
-                RaycastHit currentHit = newHits.Find(new Predicate<RaycastHit>((RaycastHit currentHit) => { return currentHit.transform == hits[i].hit.transform; }));
+                RaycastHit currentHit = newHits.Find(newHit => newHit.transform == hits[i].hit.transform);
                 if (currentHit.transform == null)
                 {
                     oldHits.Add(hits[i]);

@@ -84,7 +84,7 @@ namespace Game.Enemies.Types.Bosses.Boss2
             // 100, current 60 gives min(50, 48) = 48, so this hit alone cannot kill a damaged
             // pillar.
             hs.DealDamage(
-                Mathf.Min(Mathf.RoundToInt(hs.maxHealth * 1f / 2f),
+                Mathf.Min(Mathf.RoundToInt(hs.maxHealth / 2f),
                           Mathf.RoundToInt(hs.currentHealth * 4f / 5f)),
                 false);
             unfracturedBlock.gameObject.SetActive(false);
