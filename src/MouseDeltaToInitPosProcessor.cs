@@ -32,8 +32,8 @@ public class MouseDeltaToInitPosProcessor : InputProcessor<Vector2>
     public override Vector2 Process(Vector2 value, InputControl control)
     {
         // player position on screen
-        Vector3 posOnCanvas = _transform.position;
-        Vector3 screenPos = _camera.WorldToScreenPoint(posOnCanvas);
+        Vector3 playerPos = _transform.position;
+        Vector3 screenPos = _camera.WorldToScreenPoint(playerPos);
         Vector2 pos = new Vector2(screenPos.x, screenPos.y);
         return (value - pos) * sensitivity;
     }

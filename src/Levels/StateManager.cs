@@ -159,6 +159,8 @@ namespace Levels
 			float v;
 			if (_transitionTex == null)
 			{
+				// With no texture every entity reads the same value, so the whole level swaps at
+				// once as TransitionProgress crosses the threshold.
 				Debug.LogWarning("Transition Texture not set");
 				v = TransitionProgress;
 			}
@@ -174,8 +176,6 @@ namespace Levels
 					col.r = 1 - col.r;
 				}
 				
-				// With no texture every entity reads the same value, so the whole level swaps at
-				// once as TransitionProgress crosses the threshold.
 				v = col.r * transitionThreshold + Mathf.Min(TransitionProgress, transitionThreshold) - 0.0001f;
 			}
 			
@@ -234,7 +234,7 @@ namespace Levels
 						}
 
 						// Reached once progress passes the end; it is snapped back onto the exact
-						// bound so the Approximately check above sees the resting value.
+						// bound so the Approximately check below sees the resting value.
 						_transitionStatus = Transition.Inactive;
 						TransitionProgress = _reversed ? 0f : transitionThreshold;
 						_reversed = false;

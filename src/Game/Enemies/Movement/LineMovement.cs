@@ -28,8 +28,8 @@ namespace Game.Enemies.Movement
                 Vector3 randomDir = DirectionVector(Random.Range(0, 8));
                 rb.velocity = randomDir * parameters.speed;
                 // Holds each heading for a whole number of seconds from 1 to 6.
-                int visibilityLifespan = Random.Range(1, 7);
-                yield return new WaitForSeconds(visibilityLifespan);
+                int headingDuration = Random.Range(1, 7);
+                yield return new WaitForSeconds(headingDuration);
             }
         }
     }
